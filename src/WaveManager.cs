@@ -237,9 +237,8 @@ public class WaveManager : MonoBehaviour
         if (restart) { factor = 1 - factor; }
         float raise = endTime >= 0f ? factor * 3 : 0;
 
-        // The restart ends as soon as raise is still at least 1, skipping the last frames of the
-        // lowering.
-        if (endTime >= 0f && raise >= 1 && restart)
+        // The restart ends once raise falls below 1, skipping the last frames of the lowering.
+        if (endTime >= 0f && raise < 1 && restart)
         {
             endTime = -1f;
             restart = false;
