@@ -148,6 +148,7 @@ public static class Host
         steam.AddComponent<ParticleSystem>();
         var foam = head.AddComponent<FoamHead>();
         foam.speed = 1200;
+        Set(foam, "pressureDecrease", 0.15f);
         Set(foam, "pressurePointer", new GameObject("Pressure Pointer " + n));
         return foam;
     }
