@@ -39,6 +39,8 @@ public static class Host
             if (words[0] == "resume") { ui.ResumeGame(); }
             if (words[0] == "restart") { ui.RestartGame(); }
             if (words[0] == "quit") { ui.QuitGame(); }
+            // The click's frame, and the next, where a scene it loaded has started.
+            Engine.Frame(FrameTime);
             Engine.Frame(FrameTime);
             return null;
         }

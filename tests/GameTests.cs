@@ -179,7 +179,6 @@ public class GameTests
         Assert.Equal(0f, Time.timeScale);
 
         Host.Play("resume");
-        Host.Play("1");
         Assert.Null(Find("Pause"));
         Assert.Equal(1f, Time.timeScale);
 
@@ -187,7 +186,6 @@ public class GameTests
         manager.WinCounter(Player.MARSHMALLOW);
         Host.Play("2 Escape");
         Host.Play("restart");
-        Host.Play("1");
         Assert.NotSame(manager, GameManager.instance);
         Assert.Equal("0", Counter("Marshmallow"));
         Assert.Equal(1f, Time.timeScale);
