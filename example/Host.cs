@@ -32,9 +32,9 @@ public static class Host
     {
         var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) { return null; }
-        var ui = Object.FindObjectsOfType<UIManager>().FirstOrDefault();
         if (words[0] == "resume" || words[0] == "restart" || words[0] == "quit")
         {
+            var ui = Object.FindObjectsOfType<UIManager>().FirstOrDefault();
             if (ui == null) { return "there is no pause panel here"; }
             if (words[0] == "resume") { ui.ResumeGame(); }
             if (words[0] == "restart") { ui.RestartGame(); }
