@@ -88,7 +88,10 @@ public class GameTests
         Assert.True(Water() > 14f);
 
         water.Restart();
-        Host.Play("90");
+        Host.Play("30");
+        Assert.True(water.IsEnded);
+        Assert.InRange(Water(), 5f, 14f);
+        Host.Play("60");
         Assert.False(water.IsEnded);
         Assert.Equal(0f, Water());
     }
