@@ -36,6 +36,9 @@ public class FoamHead : MonoBehaviour
             makingWaves = value;
             if (makingWaves)
             {
+                // The last emitter is stopped, so that it neither adds waves beside the new one nor
+                // stops its sound at the end of its fade-out.
+                if (waveEmitter != null) { StopCoroutine(waveEmitter); }
                 waveEmitter = StartCoroutine(WaveEmitter());
             }
         }

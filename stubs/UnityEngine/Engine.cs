@@ -100,6 +100,8 @@ namespace UnityEngine
             return coroutine;
         }
 
+        internal static void StopCoroutine(Coroutine coroutine) { routines.Remove(coroutine); }
+
         private static void Step(Coroutine coroutine)
         {
             coroutine.frame = frame;

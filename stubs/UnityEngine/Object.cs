@@ -138,6 +138,8 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 
+        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(routine); }
+
         public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
     }
 
