@@ -149,7 +149,7 @@ public static class Host
         steam.transform.parent = head.transform;
         steam.AddComponent<ParticleSystem>();
         var foam = head.AddComponent<FoamHead>();
-        foam.speed = 1200;
+        foam.speed = 20;
         Set(foam, "pressureDecrease", 0.15f);
         Set(foam, "pressurePointer", new GameObject("Pressure Pointer " + n));
         return foam;

@@ -171,8 +171,7 @@ public class FoamHead : MonoBehaviour
 
     public void Move(float _x, float _z)
     {
-        // Velocity is scaled by deltaTime, so speed 25 at 60 fps with full input gives about 0.42
-        // units per second.
-        rigidBody.velocity = new Vector3(_x * speed * Time.deltaTime, 0, _z * speed * Time.deltaTime);
+        // Speed is in units per second at full input, whatever the frame rate.
+        rigidBody.velocity = new Vector3(_x * speed, 0, _z * speed);
     }
 }

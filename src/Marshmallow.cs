@@ -7,7 +7,7 @@ public class Marshmallow : MonoBehaviour
     private Rigidbody rigid;
     private int waveID;
     [SerializeField]
-    private float speed = 40000;
+    private float speed = 667;
 
     public void Awake()
     {
@@ -16,7 +16,7 @@ public class Marshmallow : MonoBehaviour
     public void Update()
     {
         // Velocity is reset each frame, so the fall is steady and is not sped up by gravity.
-        rigid.velocity = Vector3.down * Time.deltaTime * speed;//fall down until the collider is triggered
+        rigid.velocity = Vector3.down * speed;//fall down until the collider is triggered
     }
 
     private void OnTriggerEnter(Collider _other)
