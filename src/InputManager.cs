@@ -32,7 +32,7 @@ public class InputManager : MonoBehaviour
         if (GameStateManager.instance.GetState() == GameStates.PLAYING)
         {
             PlayerOneInput();
-            PlayerTwoInuput();
+            PlayerTwoInput();
 
             // Horizontal axes drive Z and vertical axes drive X, negated, to match the cup's
             // orientation.
@@ -61,7 +61,7 @@ public class InputManager : MonoBehaviour
         else p1.MakingWaves = false;
     }
 
-    private void PlayerTwoInuput()
+    private void PlayerTwoInput()
     {
         if (Input.GetKey(KeyCode.Minus)) p2.PutFHInCoffeMakeWaves();
         else p2.MakingWaves = false;
