@@ -125,45 +125,41 @@ public class FoamHead : MonoBehaviour
     {
         var wait = new WaitForSeconds(0.5f);
 
+        var waitShort = new WaitForSeconds(0.05f);
+
+        float duration = 0.1f;
+        sound.volume = 0;
+        sound.Play();
+        steam.Play();
+        var startTime = System.DateTime.Now;
+        // Timing uses wall-clock time, so the fades keep running while Time.timeScale is
+        // zero.
+        while ((System.DateTime.Now - startTime).TotalSeconds < duration)
         {
-            var waitShort = new WaitForSeconds(0.05f);
+            float progress = (float)(System.DateTime.Now - startTime).TotalSeconds / duration;
+            sound.volume = Mathf.Clamp01(progress);
+            yield return waitShort;
+        }
 
-            float duration = 0.1f;
-            sound.volume = 0;
-            sound.Play();
-            steam.Play();
-            {
-                var startTime = System.DateTime.Now;
-                // Timing uses wall-clock time, so the fades keep running while Time.timeScale is
-                // zero.
-                while ((System.DateTime.Now - startTime).TotalSeconds < duration)
-                {
-                    float progress = (float)(System.DateTime.Now - startTime).TotalSeconds / duration;
-                    sound.volume = Mathf.Clamp01(progress);
-                    yield return waitShort;
-                }
+        sound.volume = 1;
 
-                sound.volume = 1;
+        while (makingWaves)
+        {
+            // Each wave has a kill time of 3 and radius 1, so the WaveManager removes it
+            // on its own.
+            waveID = Main.Instance.WaveManager.Add(new Vector2(transform.localPosition.x, transform.localPosition.z), 3, 1);
+            yield return wait;
+        }
 
-                while (makingWaves)
-                {
-                    // Each wave has a kill time of 3 and radius 1, so the WaveManager removes it
-                    // on its own.
-                    waveID = Main.Instance.WaveManager.Add(new Vector2(transform.localPosition.x, transform.localPosition.z), 3, 1);
-                    yield return wait;
-                }
+        steam.Stop();
 
-                steam.Stop();
-
-                //and fade out
-                startTime = System.DateTime.Now;
-                while ((System.DateTime.Now - startTime).TotalSeconds < duration)
-                {
-                    float progress = (float)(System.DateTime.Now - startTime).TotalSeconds / duration;
-                    sound.volume = Mathf.Clamp01(1 - progress);
-                    yield return waitShort;
-                }
-            }
+        //and fade out
+        startTime = System.DateTime.Now;
+        while ((System.DateTime.Now - startTime).TotalSeconds < duration)
+        {
+            float progress = (float)(System.DateTime.Now - startTime).TotalSeconds / duration;
+            sound.volume = Mathf.Clamp01(1 - progress);
+            yield return waitShort;
         }
         sound.Stop();
         sound.volume = 0;

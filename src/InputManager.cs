@@ -46,10 +46,7 @@ public class InputManager : MonoBehaviour
         // Read outside the PLAYING check, so Escape pauses from any state, including WIN.
         if (Input.GetKey(KeyCode.Escape))
         {
-            {
-                GameStateManager.instance.SetState(GameStates.PAUSED);
-            }
-
+            GameStateManager.instance.SetState(GameStates.PAUSED);
         }
     }
 
