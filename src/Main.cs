@@ -80,7 +80,7 @@ public class Main : MonoBehaviour
 
             // Spawns at four half-widths above the surface at a random point within the cup
             // radius.
-            var go = Instantiate(MarshmallowTemplate, WaveManager.transform.position + new Vector3(location.x * width, width * 4, location.z * width), Quaternion.identity);
+            Instantiate(MarshmallowTemplate, WaveManager.transform.position + new Vector3(location.x * width, width * 4, location.z * width), Quaternion.identity);
 
             // Min with cap means the delay never goes above cap; with the defaults 3 becomes 1
             // after the first spawn.
