@@ -85,7 +85,7 @@ public class FoamHead : MonoBehaviour
                 // Pressure 10 is the neutral point: each unit above it turns the pointer 12
                 // degrees back from 360, so pressure 20 gives 240 degrees and pressure 15 gives
                 // 300.
-                finalRot = (360) - pres * 12f;
+                finalRot = 360 - pres * 12f;
             }
             else
             {

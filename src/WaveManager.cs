@@ -74,7 +74,7 @@ public class WaveManager : MonoBehaviour
             //inverse w00t
             float wave = 1 - Mathf.Clamp01(distanceSqr / l);
             // Over its life the phase advances 10 steps, making rings move outward.
-            float push = Mathf.Clamp01((timeNow - spawnTime) / (lifeTime)) * 10;
+            float push = Mathf.Clamp01((timeNow - spawnTime) / lifeTime) * 10;
             height = Mathf.Sin((wave + push) * Mathf.PI * 1.5f) * wave * fadein;
 
             if (unspawnTime >= 0)
